@@ -1,0 +1,79 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace VoxelToolbox {
+	public class TVoxelActorsManager {
+		
+		private List<TVoxelActor> actor = new List<TVoxelActor>();
+		
+		public int Add (TVoxelActor actor){
+			int id = -1;
+			this.actor.Add(actor);
+			id = this.actor.Count;
+			
+			return id;
+		}
+		
+		public TVoxelActor Find (string name){
+			// Returns the first actor with that name, or null if none matches.
+			return actor.Find(act => act.name == name);
+		}
+		
+		public TVoxelActor[] FindAll (string name){
+			return actor.FindAll(act => act.name == name).ToArray();
+		}
+
+		public TVoxelActor Get (int id){
+			return id < actor.Count?actor[id]:null;
+		}
+
+		public int FindIndex (string name){
+			return actor.FindIndex(act => act.name == name);
+		}
+		
+		/// <summary>
+		/// Does nothing if the name is not found.
+		/// </summary>
+		public void Remove (string name){
+			actor.Remove(Find(name));
+		}
+
+		public void RemoveAndDestroy (string name){
+			TVoxelActor a = Find(name);
+			
+			if (a != null){
+				actor.Remove(a);
+				// DestroyImmediate is used in the editor because deferred Destroy does not run
+				// outside play mode.
+				if (Application.isEditor) {
+					MonoBehaviour.DestroyImmediate(a.gameObject);
+				}else{
+					MonoBehaviour.Destroy(a.gameObject);
+				}
+			}
+			a = null;
+		}
+		
+		public void Remove (int id){
+			if (id < actor.Count){
+				actor.Remove(actor[id]);
+			}else{
+				Debug.LogError("Actor index out of list range");
+			}
+		}
+		
+		public void RemoveAndDestroy (int id){
+			if (id < actor.Count){
+				TVoxelActor a = actor[id];
+				actor.Remove(a);
+				GameObject.Destroy(a.gameObject);
+				a = null;
+			}else{
+				Debug.LogError("Actor index out of list range");
+			}
+		}
+		
+		
+		
+	}
+}
