@@ -25,6 +25,15 @@ public enum DataFileFormat {
 }
 
 /// <summary>
+/// Where GetDataPath points: the application's data folder, its persistent folder, or serverURL.
+/// </summary>
+public enum DataDestinationPath {
+	ASSETS,
+	PERSISTENT,
+	SERVER
+}
+
+/// <summary>
 /// format and dataPath are shared by every caller, so a value set in one place stays in effect for
 /// all later Save and Load calls.
 /// </summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using VoxelEnums;
+using static VoxelToolbox.VoxelEnums;
 namespace VoxelToolbox{
 	public class TVoxel : DataForSerialize{
 		//DEFAULT DECLARATIONS

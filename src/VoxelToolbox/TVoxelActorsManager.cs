@@ -9,7 +9,7 @@ namespace VoxelToolbox {
 		public int Add (TVoxelActor actor){
 			int id = -1;
 			this.actor.Add(actor);
-			id = this.actor.Count;
+			id = this.actor.Count - 1;
 			
 			return id;
 		}

@@ -80,8 +80,8 @@ namespace VoxelToolbox{
 			
 			int idx = 0;
 
-			
-			for (float y= 0.0f; y< 1.0f; y+=material_height){
+			// An untextured atlas has no tiles; GetMaterialUV gives it the full square.
+			for (float y= 0.0f; isTextured && y< 1.0f; y+=material_height){
 				for (float x=0.0f; x<1.0f; x+=material_width){ 
 					UVs[idx] = Voxelizzer.tools.face.GetUVs( x, y, material_width, material_height);
 					idx++;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using VoxelEnums;
+using static VoxelToolbox.VoxelEnums;
 namespace VoxelToolbox{
 	/// <summary>
 	/// One chunk of the world. Its state moves from New or Inactive to Changed whenever any voxel
@@ -58,9 +58,7 @@ namespace VoxelToolbox{
 		public void SetWorldPosition (Vector3i chunkPosition) {
 			this.chunkPosition = chunkPosition;
 			this.worldOriginPosition = Voxelizzer.tools.world.ChunkSpaceToWorldSpacePosition(this.chunkPosition);
-			// Uses chunkSize without voxelScale, so the centre sits at the true middle only when
-			// voxelScale is 1.
-			Vector3 y = Voxelizzer.world.chunkSize.toVector3 () * 0.5f;
+			Vector3 y = Voxelizzer.tools.world.GetChunkLength () * 0.5f;
 			this.worldCenterPosition = this.worldOriginPosition + y;
 			this._gameObject.transform.position = this.worldOriginPosition;
 		}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Linq;
-using VoxelEnums;
+using static VoxelToolbox.VoxelEnums;
 namespace VoxelToolbox{
 	public class TVoxelChunks{
 		public Hash3DMap<TVoxelChunk> chunk = new Hash3DMap<TVoxelChunk>();

@@ -35,6 +35,9 @@ namespace VoxelToolbox {
 			_BLUE = new TVoxelSurfaceDefinition();
 			_BLUE.voxelColor = Color.blue;
 			
+			_WHITE = new TVoxelSurfaceDefinition();
+			_WHITE.voxelColor = Color.white;
+			
 			_TEXTURE_ID_0 = new TVoxelSurfaceDefinition();
 			_TEXTURE_ID_0.atlasTextureID = 0;
 			

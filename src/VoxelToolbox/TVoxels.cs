@@ -1,5 +1,5 @@
 using UnityEngine;
-using VoxelEnums;
+using static VoxelToolbox.VoxelEnums;
 namespace VoxelToolbox{
 	/// <summary>
 	/// Base container that keeps voxels in a sparse map keyed by integer local coordinates; a
@@ -94,15 +94,17 @@ namespace VoxelToolbox{
 		protected void AddVoxel (Vector3i position, float voxelScale, TVoxelSurfaceDefinition surface) {
 			TVoxel c = new TVoxel(position, voxelScale, surface);
 			c.state = VoxelState.Changed;
+			// Only a voxel put into an empty cell adds to the global count.
+			if(this.voxels.IsNull(position))
+				Voxelizzer.tools.info.voxelsCount ++;
 			this.voxels.Set(position, c);
-			// AddVoxel increments the global count but SetVoxel does not, so only AddVoxel and
-			// RemoveVoxel keep the two in step.
-			Voxelizzer.tools.info.voxelsCount ++;
 		}
 		protected void SetVoxel (Vector3i position, float voxelScale, TVoxelFace[] faces) {
 			TVoxel c = new TVoxel(position, voxelScale, null);
 			c.faces = faces;
 			c.state = VoxelState.Changed;
+			if(this.voxels.IsNull(position))
+				Voxelizzer.tools.info.voxelsCount ++;
 			this.voxels.Set(position, c);
 		}
 		protected void ResetVoxel (Vector3i position) {

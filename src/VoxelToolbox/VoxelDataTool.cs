@@ -191,6 +191,31 @@ namespace VoxelToolbox
         }
 
         /// <summary>
+        /// Restores the face type, atlas UVs and world name, then puts each chunk's voxels back
+        /// into Voxelizzer.world, so its next render pass builds them.
+        /// </summary>
+        public void LoadVoxelWorld(string filename)
+        {
+            TVoxelWorldSerialized voxelWorldSerialized = new TVoxelWorldSerialized();
+            string path = ComplexClassSerializer.GetDataPath();
+            voxelWorldSerialized = (TVoxelWorldSerialized)ComplexClassSerializer.Load(path, filename, voxelWorldSerialized);
+
+            Voxelizzer.tools.face.type = voxelWorldSerialized.faceType;
+            Voxelizzer.atlas.RebuildUVs();
+            Voxelizzer.world.name = voxelWorldSerialized.name;
+
+            for (int i = 0; i < voxelWorldSerialized.chunks.Length; i++)
+            {
+                TVoxelChunk chunk = Voxelizzer.world.chunks.Prepare(voxelWorldSerialized.chunks[i].chunkPosition);
+                TVoxel[] voxels = voxelWorldSerialized.chunks[i].voxels;
+                for (int j = 0; j < voxels.Length; j++)
+                {
+                    chunk.SetVoxelPoint(voxels[j].localPosition, voxels[j].scale, voxels[j].faces);
+                }
+            }
+        }
+
+        /// <summary>
         /// Opens the file with FileMode.Open, so a missing file throws. The reader is disposed even
         /// when parsing fails.
         /// </summary>

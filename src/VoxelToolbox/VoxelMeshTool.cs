@@ -504,14 +504,15 @@ namespace VoxelToolbox
 			Vector3[] filteredVerts = new Vector3[sourceVertex.Length];
 			Vector3[] bi = new Vector3[sourceVertex.Length];
 			
-			// bi[i] is how far the Laplacian step moved vertex i from its source position.
-			filteredVerts = laplacianFilter (sourceVertex, triangleIndices);
+			// bi[i] is how far the Laplacian step of the previous positions moved vertex i from the
+			// blend of its source and previous positions that alpha weights.
+			filteredVerts = laplacianFilter (previousVertex, triangleIndices);
 			
 			for (int i=0; i<filteredVerts.Length; i++) {
 				
-				bi [i].x = filteredVerts [i].x - (alpha * sourceVertex [i].x + (1 - alpha) * sourceVertex [i].x);
-				bi [i].y = filteredVerts [i].y - (alpha * sourceVertex [i].y + (1 - alpha) * sourceVertex [i].y);
-				bi [i].z = filteredVerts [i].z - (alpha * sourceVertex [i].z + (1 - alpha) * sourceVertex [i].z);
+				bi [i].x = filteredVerts [i].x - (alpha * sourceVertex [i].x + (1 - alpha) * previousVertex [i].x);
+				bi [i].y = filteredVerts [i].y - (alpha * sourceVertex [i].y + (1 - alpha) * previousVertex [i].y);
+				bi [i].z = filteredVerts [i].z - (alpha * sourceVertex [i].z + (1 - alpha) * previousVertex [i].z);
 				
 			}
 			

@@ -121,9 +121,9 @@ namespace VoxelToolbox
                         outputColor.g += texColor[i].g * mix[i];
                         outputColor.b += texColor[i].b * mix[i];
                     }
-                    // Only keeps voxels strictly inside the vertical range. With origin.y 0,
-                    // size.y 10 and voxelSize 0.5, y runs from 1 to 19.
-                    if (vpos.y > origin.y / voxelSize && vpos.y < (origin.y + size.y) / voxelSize)
+                    // Only keeps voxels inside the vertical range, its top excluded. With origin.y 0,
+                    // size.y 10 and voxelSize 0.5, y runs from 0 to 19.
+                    if (vpos.y >= origin.y / voxelSize && vpos.y < (origin.y + size.y) / voxelSize)
                     {
                         colorMap[vpos.x, vpos.y, vpos.z] = outputColor;
                     }

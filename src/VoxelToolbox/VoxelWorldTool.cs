@@ -1,5 +1,5 @@
 using UnityEngine;
-using VoxelEnums;
+using static VoxelToolbox.VoxelEnums;
 namespace VoxelToolbox{
 	public class VoxelWorldTool{
 		/// <summary>
@@ -10,12 +10,6 @@ namespace VoxelToolbox{
 			n.x = Mathf.FloorToInt (p.x/Voxelizzer.world.voxelScale);
 			n.y = Mathf.FloorToInt (p.y/Voxelizzer.world.voxelScale); 
 			n.z = Mathf.FloorToInt (p.z/Voxelizzer.world.voxelScale);
-			
-			// Floor already rounds negatives down, so this extra step shifts negative coordinates
-			// one more cell: with scale 1, x = -0.5 floors to -1 and then becomes -2.
-			if(p.x<0) n.x--;
-			if(p.y<0) n.y--; 
-			if(p.z<0) n.z--;
 			return n;
 		}
 		/// <summary>
@@ -39,18 +33,11 @@ namespace VoxelToolbox{
 		public Vector3i WorldSpaceToChunkSpacePosition (Vector3 pos) { 
 			Vector3i n = Vector3i.zero;
 			Vector3 chunkLength = this.GetChunkLength ();
-			// The int cast truncates toward zero, so the decrement below is what sends negatives
-			// to the lower chunk: x = -3 with length 8 gives 0, then -1. An exact negative
-			// multiple such as -8 ends up at -2.
-			n.x = (int)(pos.x / chunkLength.x);
-			n.y = (int)(pos.y / chunkLength.y);
-			n.z = (int)(pos.z / chunkLength.z);
-			if (pos.x < 0)
-				n.x--;
-			if (pos.y < 0)
-				n.y--;
-			if (pos.z < 0)
-				n.z--;
+			// Flooring sends negatives to the lower chunk: x = -3 with length 8 gives -1, and an
+			// exact negative multiple such as -8 gives -1 too.
+			n.x = Mathf.FloorToInt (pos.x / chunkLength.x);
+			n.y = Mathf.FloorToInt (pos.y / chunkLength.y);
+			n.z = Mathf.FloorToInt (pos.z / chunkLength.z);
 			return n;
 		}
 		public Vector3 ChunkSpaceToWorldSpacePosition (Vector3i v) {
@@ -78,12 +65,9 @@ namespace VoxelToolbox{
 		}
 		public Vector3i WorldToVoxelActorPosition(Vector3 p, TVoxelActor actor){
 			Vector3i n = Vector3i.zero; 
-			n.x = (int)(p.x / actor.voxelScale);
-			n.y = (int)(p.y / actor.voxelScale); 
-			n.z = (int)(p.z / actor.voxelScale); 
-			if(p.x<0) n.x--;
-			if(p.y<0) n.y--; 
-			if(p.z<0) n.z--;
+			n.x = Mathf.FloorToInt (p.x / actor.voxelScale);
+			n.y = Mathf.FloorToInt (p.y / actor.voxelScale); 
+			n.z = Mathf.FloorToInt (p.z / actor.voxelScale); 
 			return n;
 		}
 		/// <summary>
