@@ -55,7 +55,8 @@ namespace VoxelToolbox{
 			this.map.Remove(p);
 		}
 		public bool IsNull(Vector3i p){
-			return this.Get(p) == null;
+			T value;
+			return !this.map.TryGetValue(p, out value) || value == null;
 		}
 		public bool IsNull(int x, int y, int z){
 			return this.IsNull(new Vector3i(x, y, z));
