@@ -164,11 +164,9 @@ namespace UnityEngine {
 	}
 
 	public class Material : Object {
-		public Shader shader;
 		public Texture mainTexture;
 
 		public Material (Shader shader) {
-			this.shader = shader;
 			name = shader == null ? string.Empty : shader.name;
 		}
 	}

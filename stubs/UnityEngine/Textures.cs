@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
