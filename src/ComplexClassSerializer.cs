@@ -279,9 +279,8 @@ public static class ComplexClassSerializer {
 	public static DataForSerialize DeserializeFromBytes(byte[] bytes, DataForSerialize _data){
 		serializer = new XmlSerializer(_data.GetType());
 		DataForSerialize data ;
-		// The bytes are read as UTF-8 text before parsing.
-		string str_data = System.Text.Encoding.UTF8.GetString(bytes);
-		data = serializer.Deserialize(new System.IO.StringReader(str_data)) as DataForSerialize;
+		// The reader takes the encoding from the bytes, so a leading byte-order mark is skipped.
+		data = serializer.Deserialize(new System.IO.MemoryStream(bytes)) as DataForSerialize;
 		
 		return data;
 	}

@@ -89,7 +89,7 @@ public class SerializeUtility
         {
             // Only public fields whose type is not a class are stored: primitives, enums and
             // structs. Strings, arrays and object references are skipped because they are classes.
-            FieldInfo[] fields = obj.GetType().GetFields();
+            FieldInfo[] fields = obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
 
             foreach (FieldInfo field in fields)
             {
@@ -145,7 +145,7 @@ public class SerializeUtility
         if ((obj != null) && (data != null))
         {
             // Fields with no key in data keep their current values.
-            FieldInfo[] fields = obj.GetType().GetFields();
+            FieldInfo[] fields = obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
 
             foreach (FieldInfo field in fields)
             {

@@ -33,27 +33,27 @@ public class XMLImageList : DataForSerialize
         Texture2D tex2D = new Texture2D(_width, _height, TextureFormat.RGB24, false);
         tex2D.SetPixels(cubemap.GetPixels(CubemapFace.PositiveX));
         tex2D.name = baseName+ ".PositiveX";
-        AddImage(tex2D,0);
+        AddImage(tex2D,type);
                 
         tex2D.SetPixels(cubemap.GetPixels(CubemapFace.PositiveY));
         tex2D.name = baseName+ ".PositiveY";
-        AddImage(tex2D,0);
+        AddImage(tex2D,type);
                 
         tex2D.SetPixels(cubemap.GetPixels(CubemapFace.PositiveZ));
         tex2D.name = baseName+ ".PositiveZ";
-        AddImage(tex2D,0);
+        AddImage(tex2D,type);
                 
         tex2D.SetPixels(cubemap.GetPixels(CubemapFace.NegativeX));
         tex2D.name = baseName+ ".NegativeX";
-        AddImage(tex2D,0);
+        AddImage(tex2D,type);
                 
         tex2D.SetPixels(cubemap.GetPixels(CubemapFace.NegativeY));
         tex2D.name = baseName+ ".NegativeY";
-        AddImage(tex2D,0);
+        AddImage(tex2D,type);
                 
         tex2D.SetPixels(cubemap.GetPixels(CubemapFace.NegativeZ));
         tex2D.name = baseName+ ".NegativeZ";
-        AddImage(tex2D,0);
+        AddImage(tex2D,type);
 
     }
 

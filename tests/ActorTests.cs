@@ -131,6 +131,12 @@ public class ActorTests {
 		Assert.Equal(Tile(0.25f, 0.125f, 0.125f), Voxelizzer.atlas.GetMaterialUV(10));
 		Assert.Equal(Tile(0.875f, 0.875f, 0.125f), Voxelizzer.atlas.GetMaterialUV(63));
 
+		// 12 columns: ID 13 is column 1 of row 1, ID 143 the top right tile
+		Voxelizzer.atlas.Create(new Texture2D(96, 96), 12, 12);
+		Voxelizzer.atlas.RebuildUVs();
+		Assert.Equal(new Vector2(1f / 12, 1f / 12), Voxelizzer.atlas.GetMaterialUV(13)[3]);
+		Assert.Equal(new Vector2(11f / 12, 11f / 12), Voxelizzer.atlas.GetMaterialUV(143)[3]);
+
 		Voxelizzer.atlas.Create(null, 8, 8);
 		Assert.Equal(Tile(0f, 0f, 1f), Voxelizzer.atlas.GetMaterialUV(9));
 		Assert.Equal(Tile(0f, 0f, 1f), Voxelizzer.atlas.GetMaterialUV(1000));
@@ -174,6 +180,7 @@ public class ActorTests {
 		actor.SetVoxelPoint(Vector3i.up, faces);
 		actor.SetVoxelPoint(Vector3i.up, faces);
 		Assert.Equal(2, Voxelizzer.tools.info.voxelsCount);
+		actor.DeleteVoxelPoint(Vector3i.zero);
 		actor.DeleteVoxelPoint(Vector3i.zero);
 		Assert.Equal(1, Voxelizzer.tools.info.voxelsCount);
 
@@ -222,7 +229,7 @@ public class ActorTests {
 	}
 
 	[Fact]
-	public void NoneEndsAtZeroAndPingPongTurnsAtTheEnd () {
+	public void NoneEndsAtZeroAndPingPongTurnsAtBothEnds () {
 		Fresh.Reset();
 		Mesh[] frames = { new Mesh(), new Mesh(), new Mesh() };
 		TVoxelActorAnimation once = new TVoxelActorAnimation("Once", 0.1f, AnimLoopMode.None);
@@ -236,7 +243,8 @@ public class ActorTests {
 		Assert.Equal(0, once.currentFrame);
 
 		bounce.Play();
-		Assert.Equal("01221", Shown(frames, "Bounce", 5));
+		// frame 0 shows twice at the low end as frame 2 does at the high end
+		Assert.Equal("012210012", Shown(frames, "Bounce", 9));
 		bounce.Stop();
 		foreach (string name in new[] { "Once", "Bounce" })
 			Object.Destroy(Voxelizzer.actors.Find(name).gameObject);

@@ -68,8 +68,19 @@ public class FilesTests {
 		Assert.Equal("a", n.text);
 		ComplexClassSerializer.format = DataFileFormat.XML;
 		ComplexClassSerializer.Save(dir, "b", new Note { text = "ß" });
-		Assert.Equal("ß", ((Note)ComplexClassSerializer.DeserializeFromBytes(Encoding.UTF8.GetBytes(File.ReadAllText(dir + "/b.xml")), new Note())).text);
+		// the saved bytes, byte-order mark included
+		Assert.Equal("ß", ((Note)ComplexClassSerializer.DeserializeFromBytes(File.ReadAllBytes(dir + "/b.xml"), new Note())).text);
 		Assert.ThrowsAny<InvalidOperationException>(() => ComplexClassSerializer.DeserializeFromString("<Other/>", new Note()));
+
+		// a missing file is reported and the loads change nothing
+		GameObject target = new GameObject("Target");
+		target.AddComponent<MeshFilter>();
+		Voxelizzer.tools.data.LoadActorMeshOnly("none", target);
+		Voxelizzer.tools.data.LoadVoxelWorld("none");
+		Assert.Null(Voxelizzer.tools.data.LoadVoxelActor("none"));
+		Assert.Empty(target.GetComponent<MeshFilter>().mesh.vertices);
+		Assert.Equal(FaceType.Diagonal, Voxelizzer.tools.face.type);
+		Object.Destroy(target);
 	}
 
 	[Fact]
@@ -88,6 +99,7 @@ public class FilesTests {
 			Fresh.Reset();
 			Voxelizzer.atlas.Create(atlas, 8, 8);
 			TVoxelActor back = Voxelizzer.tools.data.LoadVoxelActor("robot");
+			Assert.Equal(2, Voxelizzer.tools.info.voxelsCount);
 			Assert.Equal(FaceType.Cross, Voxelizzer.tools.face.type);
 			Assert.Equal(1.5f, Voxelizzer.tools.face.centerCrossFaceOffset);
 			// cross faces carry five UVs, the centre first: tile 10 is column 2 of row 1
@@ -189,11 +201,12 @@ public class FilesTests {
 		bump.SetPixels(new[] { Color.black, new Color(0.5f, 0.5f, 0.5f), Color.white });
 		XMLImageList list = new XMLImageList();
 		list.AddImage(wood, 0);
-		list.AddImage(sky, 0);
+		list.AddImage(sky, 1);
 		list.AddImage(bump, 3);
 		list.AddImage(bump, 0);
 		string[] faces = { "PositiveX", "PositiveY", "PositiveZ", "NegativeX", "NegativeY", "NegativeZ" };
 		Assert.Equal(new[] { "Wood" }.Concat(faces.Select(f => "Sky." + f)).Append("Bump"), list.images.Select(i => i.name));
+		Assert.Equal(new[] { 0, 1, 1, 1, 1, 1, 1, 3 }, list.images.Select(i => i.type));
 
 		ComplexClassSerializer.Save(Application.dataPath, "images", list);
 		XMLImageList back = (XMLImageList)ComplexClassSerializer.Load(Application.dataPath, "images", new XMLImageList());
@@ -270,6 +283,13 @@ public class FilesTests {
 		for (int x = 0; x < 4; x++)
 			for (int z = 0; z < 2; z++)
 				Assert.Equal(new Color(0.25f, 0f, 0.75f), map[x, x / 2, z]);
+		// the same terrain raised to y 10 gives the same columns, raised with it
+		ground.transform.position = new Vector3(0f, 10f, 0f);
+		map = Voxelizzer.tools.rasterizer.RasterizeUnityTerrain(ground.GetComponent<Terrain>(), new Vector3(0f, 10f, 0f), new Vector3(6f, 2f, 2f), 1f);
+		Assert.Equal(8, map.GetValuesAsArray().Length);
+		for (int x = 0; x < 4; x++)
+			for (int z = 0; z < 2; z++)
+				Assert.Equal(new Color(0.25f, 0f, 0.75f), map[x, 10 + x / 2, z]);
 		Object.Destroy(world);
 		Object.Destroy(ground);
 	}

@@ -12,6 +12,8 @@ using static ComponentExtensions;
 namespace MeshToolsFixtures {
 	public enum Mode { Off, On, Auto }
 	public class Gun : MonoBehaviour {
+		public const int Max = 5;
+		public static int shared;
 		public int ammo = 5;
 		public float spread = 0.5f;
 		public Mode mode = Mode.On;
@@ -147,7 +149,7 @@ public class MeshToolsTests {
 	}
 
 	[Fact]
-	public void OffsetAndAlignMoveTheMeshByItsRendererBounds () {
+	public void OffsetAndAlignPutTheChosenSideOfTheMeshOnThePivot () {
 		Fresh.Reset();
 		TVoxelActor actor = Actor(1, 2, 3);
 		MeshRenderer r = actor.gameObject.GetComponent<MeshRenderer>();
@@ -158,6 +160,11 @@ public class MeshToolsTests {
 		Tool.Align(actor, AlignAxis.AxisZ, AlignSide.Max);
 		Assert.Equal(new Vector3(0, -0.5f, -1), r.bounds.min);
 		Assert.Equal(new Vector3(1, 0.5f, 0), r.bounds.max);
+		// placed and scaled, the centre still lands on the actor's pivot
+		actor.gameObject.transform.position = new Vector3(10, 0, 0);
+		actor.gameObject.transform.localScale = new Vector3(2, 2, 2);
+		Tool.Align(actor, AlignAxis.AxisX, AlignSide.Center);
+		Assert.Equal(10f, r.bounds.center.x);
 		Object.Destroy(actor.gameObject);
 	}
 

@@ -118,7 +118,7 @@ namespace VoxelToolbox {
 			
 			if (loopMode ==  VoxelEnums.AnimLoopMode.PingPong){
 				currentFrame += animDirection;
-				if (currentFrame == endFrame || currentFrame == 0) {
+				if (currentFrame == endFrame || currentFrame < 0) {
 					animDirection =-animDirection;
 					currentFrame += animDirection;
 				}

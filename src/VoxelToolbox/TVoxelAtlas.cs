@@ -58,9 +58,9 @@ namespace VoxelToolbox{
 
 				// Tiles are numbered row by row from the UV origin. With 8x8 tiles, ID 9 is column
 				// 1 of row 1.
-				for (float y= 0.0f; y< 1.0f; y+=material_height){
-					for (float x=0.0f; x<1.0f; x+=material_width){ 
-						UVs[idx] = Voxelizzer.tools.face.GetUVs( x, y, material_width, material_height);
+				for (int y= 0; y< material_size_y; y++){
+					for (int x=0; x<material_size_x; x++){ 
+						UVs[idx] = Voxelizzer.tools.face.GetUVs( (float)x/material_size_x, (float)y/material_size_y, material_width, material_height);
 						idx++;
 					}
 				}
@@ -81,9 +81,9 @@ namespace VoxelToolbox{
 			int idx = 0;
 
 			// An untextured atlas has no tiles; GetMaterialUV gives it the full square.
-			for (float y= 0.0f; isTextured && y< 1.0f; y+=material_height){
-				for (float x=0.0f; x<1.0f; x+=material_width){ 
-					UVs[idx] = Voxelizzer.tools.face.GetUVs( x, y, material_width, material_height);
+			for (int y= 0; isTextured && y< material_size_y; y++){
+				for (int x=0; x<material_size_x; x++){ 
+					UVs[idx] = Voxelizzer.tools.face.GetUVs( (float)x/material_size_x, (float)y/material_size_y, material_width, material_height);
 					idx++;
 				}
 			}

@@ -119,9 +119,11 @@ namespace VoxelToolbox{
 			// Neighbours are marked before the removal, so the next visibility pass shows the
 			// faces that this voxel was hiding.
 			this.SetNearVoxelsToChanged(position.x, position.y, position.z);
+			// Only a voxel taken from a held cell lowers the global count.
+			if(this.voxels.IsNotNull(position))
+				Voxelizzer.tools.info.voxelsCount --;
 			this.voxels[position.x, position.y, position.z] = null;
 			this.voxels.Remove(position);
-			Voxelizzer.tools.info.voxelsCount --;
 		}
 		protected void SetNearVoxelsToChanged (int x, int y, int z) {
 			if(this.voxels.IsNotNull(x,y,z+1)) {

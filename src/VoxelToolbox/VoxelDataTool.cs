@@ -97,6 +97,8 @@ namespace VoxelToolbox
             TVoxelActorSerialized voxelActorSerialized = new TVoxelActorSerialized();
             string path = ComplexClassSerializer.GetDataPath();
             voxelActorSerialized = (TVoxelActorSerialized)ComplexClassSerializer.Load(path, filename, voxelActorSerialized);
+            if (voxelActorSerialized == null)
+                return null;
 
             Voxelizzer.tools.face.centerCrossFaceOffset = voxelActorSerialized.centerCrossFaceOffset;
             Voxelizzer.tools.face.type = voxelActorSerialized.faceType;
@@ -114,6 +116,8 @@ namespace VoxelToolbox
             for (int i = 0; i < voxelActorSerialized.voxels.Length; i++)
             {
                 Vector3i pos = voxelActorSerialized.voxels[i].localPosition;
+                if (actor.voxels.IsNull(pos))
+                    Voxelizzer.tools.info.voxelsCount++;
                 actor.voxels[pos.x, pos.y, pos.z] = voxelActorSerialized.voxels[i];
             }
             return actor;
@@ -148,6 +152,8 @@ namespace VoxelToolbox
             TVoxelMeshSerialized meshData = new TVoxelMeshSerialized();
             string path = ComplexClassSerializer.GetDataPath();
             meshData = (TVoxelMeshSerialized)ComplexClassSerializer.Load(path, filename, meshData);
+            if (meshData == null)
+                return;
 
             // Vertices are assigned before triangles, so the indices are checked against a vertex
             // array that is already in place.
@@ -199,6 +205,8 @@ namespace VoxelToolbox
             TVoxelWorldSerialized voxelWorldSerialized = new TVoxelWorldSerialized();
             string path = ComplexClassSerializer.GetDataPath();
             voxelWorldSerialized = (TVoxelWorldSerialized)ComplexClassSerializer.Load(path, filename, voxelWorldSerialized);
+            if (voxelWorldSerialized == null)
+                return;
 
             Voxelizzer.tools.face.type = voxelWorldSerialized.faceType;
             Voxelizzer.atlas.RebuildUVs();

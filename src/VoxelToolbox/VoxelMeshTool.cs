@@ -393,7 +393,7 @@ namespace VoxelToolbox
 		/// <param name="side">Side.</param>
 		public void Align (TVoxelActor actor, VoxelEnums.AlignAxis axis, VoxelEnums.AlignSide side)
 		{
-			Bounds b = actor.gameObject.GetComponent<MeshRenderer> ().bounds;
+			Bounds b = actor.gameObject.GetComponent<MeshFilter> ().mesh.bounds;
 			
 			var min = b.min;
 			var max = b.max;

@@ -95,7 +95,7 @@ namespace VoxelToolbox
                 for (float z = pz; z < pz + cz; z += voxelSize)
                 {
                     RaycastHit hitInfo;
-                    float height = terrain.SampleHeight(new Vector3(x, 5, z));
+                    float height = terrain.SampleHeight(new Vector3(x, 5, z)) + terrain.transform.position.y;
                     Vector3 from = new Vector3(x, height + 2, z);
                     Vector3 to = new Vector3(x, height - 2, z);
                     Physics.Linecast(from, to, out hitInfo);
