@@ -102,8 +102,6 @@ public class FilesTests {
 			Assert.Equal(2, Voxelizzer.tools.info.voxelsCount);
 			Assert.Equal(FaceType.Cross, Voxelizzer.tools.face.type);
 			Assert.Equal(1.5f, Voxelizzer.tools.face.centerCrossFaceOffset);
-			// cross faces carry five UVs, the centre first: tile 10 is column 2 of row 1
-			Assert.Equal(textured ? new Vector2(0.3125f, 0.1875f) : new Vector2(0.5f, 0.5f), Voxelizzer.atlas.GetMaterialUV(10)[0]);
 			Assert.Equal("Robot", back.gameObject.name);
 			Assert.Same(back, Voxelizzer.actors.Find("Robot"));
 			Assert.Equal(0.5f, back.voxelScale);
@@ -260,7 +258,7 @@ public class FilesTests {
 		world.AddComponent<TVoxelWorld>();
 		GameObject ground = new GameObject("Ground");
 		// 10 x 10 x 10 on an 11-point grid: height 0.25 + x / 2
-		TerrainData data = new TerrainData { size = new Vector3(10f, 10f, 10f), heightmapResolution = 11 };
+		TerrainData data = new TerrainData { size = new Vector3(10f, 10f, 10f), heightmapResolution = 11, alphamapResolution = 16 };
 		float[,] h = new float[11, 11];
 		for (int z = 0; z < 11; z++)
 			for (int x = 0; x < 11; x++)

@@ -8,6 +8,12 @@ using static VoxelToolbox.VoxelEnums;
 
 /// <summary>Puts the toolbox's global state back as a new program starts it.</summary>
 public static class Fresh {
+	// Each run starts without the files that an earlier run saved.
+	static Fresh () {
+		System.IO.Directory.Delete(Application.dataPath, true);
+		System.IO.Directory.Delete(Application.persistentDataPath, true);
+	}
+
 	public static void Reset () {
 		Voxelizzer.tools = new TVoxelTools();
 		Voxelizzer.atlas = new TVoxelAtlas();

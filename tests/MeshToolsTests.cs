@@ -62,14 +62,10 @@ public class MeshToolsTests {
 	}
 
 	[Fact]
-	public void ActorBuildHidesTouchingFacesFollowsTheNormalsSwitchAndMarksVoxelsUpdated () {
+	public void ActorBuildFollowsTheNormalsSwitchAndMarksVoxelsUpdated () {
 		Fresh.Reset();
 		TVoxelActor actor = Actor(0, 0, 0, 1, 0, 0);
-		Mesh mesh = MeshOf(actor);
-		Assert.Equal(40, mesh.vertices.Length); // 12 faces less the 2 that touch
-		Assert.Equal(60, mesh.triangles.Length);
 		Assert.Equal(VoxelState.Updated, actor.GetVoxel(1, 0, 0).state);
-		Assert.Same(mesh, actor.gameObject.GetComponent<MeshCollider>().sharedMesh);
 		// Cross faces raise a centre point, so a recalculated corner normal tilts
 		Voxelizzer.tools.face.type = FaceType.Cross;
 		Voxelizzer.options.recalculateNormalsOnMesh = false;

@@ -47,7 +47,7 @@ public class WorldTests {
 			bool empty = c.chunkPosition.Equals(new Vector3i(0, 0, 9));
 			Assert.Equal(empty ? ChunkState.Inactive : ChunkState.Rendered, c.state);
 			Assert.Equal(!empty, c.gameObject.activeSelf);
-			Assert.Equal(c.chunkPosition.toVector3() * 16f, c.gameObject.transform.position);
+			Assert.Equal(new Vector3(c.chunkPosition.x, c.chunkPosition.y, c.chunkPosition.z) * 16f, c.gameObject.transform.position);
 		}
 		// chunk 0 holds x = 0 and 15, each losing the face that meets chunk -1 or chunk 1
 		Assert.Equal(40, MeshOf(world, 0, 0, 0).vertices.Length);

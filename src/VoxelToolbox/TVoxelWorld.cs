@@ -30,9 +30,9 @@ namespace VoxelToolbox{
 		}
 		private TVoxelChunk ChunkAt (Vector3i position) {
 			// A chunk holding a voxel next to the edited one is built again: its face toward it may change.
-			foreach (Vector3i side in new[] { Vector3i.left, Vector3i.right, Vector3i.down, Vector3i.up, Vector3i.back, Vector3i.forward }) {
+			foreach(Vector3i side in new[] { Vector3i.left, Vector3i.right, Vector3i.down, Vector3i.up, Vector3i.back, Vector3i.forward }) {
 				TVoxelChunk next = this.chunks.GetChunkAt(Voxelizzer.tools.world.VoxelWorldSpaceToChunkSpacePosition(position + side));
-				if (next != null && next.GetVoxel(Voxelizzer.tools.world.VoxelSpaceToVoxelLocalChunkSpace(position + side)) != null)
+				if(next != null && next.GetVoxel(Voxelizzer.tools.world.VoxelSpaceToVoxelLocalChunkSpace(position + side)) != null)
 					next.state = ChunkState.Changed;
 			}
 			return this.chunks.Prepare(Voxelizzer.tools.world.VoxelWorldSpaceToChunkSpacePosition(position));

@@ -25,9 +25,6 @@ namespace VoxelToolbox{
 		public static Vector3i operator +(Vector3i a, Vector3i b){
 			return new Vector3i(a.x + b.x, a.y + b.y, a.z + b.z);
 		}
-		public Vector3 toVector3(){
-			return new Vector3(x, y, z);
-		}
 		public bool Equals(Vector3i other){
 			return x == other.x && y == other.y && z == other.z;
 		}

@@ -6,9 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 
 namespace UnityEngine {
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal readonly float seconds;
 
 		public WaitForSeconds (float seconds) { this.seconds = seconds; }
@@ -18,7 +16,7 @@ namespace UnityEngine {
 	/// A running routine. It runs to its first yield when started; after that it waits one frame on
 	/// null, the given game time on WaitForSeconds, and the end of a yielded Coroutine.
 	/// </summary>
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		static readonly List<Coroutine> running = new List<Coroutine>();
 
 		readonly MonoBehaviour owner;
@@ -82,7 +80,6 @@ namespace UnityEngine {
 		internal static int frames;
 
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
-		public static float deltaTime { get { return Host.frameDelta; } }
 		public static float time { get { return (float)(frames * (double)Host.frameDelta); } }
 		public static int frameCount { get { return frames; } }
 	}

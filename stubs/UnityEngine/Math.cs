@@ -9,7 +9,6 @@ namespace UnityEngine {
 		public Vector2 (float x, float y) { this.x = x; this.y = y; }
 
 		public static implicit operator Vector3 (Vector2 v) { return new Vector3(v.x, v.y, 0f); }
-		public static implicit operator Vector2 (Vector3 v) { return new Vector2(v.x, v.y); }
 
 		public override string ToString () { return "(" + x + ", " + y + ")"; }
 	}
@@ -30,10 +29,11 @@ namespace UnityEngine {
 
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
+		/// <summary>The zero vector has no direction and stays zero.</summary>
 		public Vector3 normalized {
 			get {
 				float m = magnitude;
-				return m > 1e-5f ? this / m : zero;
+				return m > 0f ? this / m : zero;
 			}
 		}
 
@@ -50,23 +50,27 @@ namespace UnityEngine {
 
 		public static Vector3 operator + (Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator - (Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static Vector3 operator - (Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator * (Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator * (float d, Vector3 a) { return a * d; }
 		public static Vector3 operator / (Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-		public static bool operator == (Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 1e-10f; }
+		/// <summary>
+		/// Equal when each coordinate is within 1e-4: rotated points, normals and Euler angles carry
+		/// float rounding of up to about 1e-5, while the points and axes that callers tell apart lie
+		/// much further apart.
+		/// </summary>
+		public static bool operator == (Vector3 a, Vector3 b) {
+			return Math.Abs(a.x - b.x) <= 1e-4f && Math.Abs(a.y - b.y) <= 1e-4f && Math.Abs(a.z - b.z) <= 1e-4f;
+		}
 		public static bool operator != (Vector3 a, Vector3 b) { return !(a == b); }
 
 		public override bool Equals (object other) { return other is Vector3 && this == (Vector3)other; }
-		public override int GetHashCode () { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
+		/// <summary>Equality has a tolerance, so no hash of the coordinates could agree with it; nothing keys a table by Vector3.</summary>
+		public override int GetHashCode () { return 0; }
 		public override string ToString () { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
-	public struct Vector4 {
-		public float x, y, z, w;
-
-		public Vector4 (float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-	}
+	/// <summary>Only carried by meshes (tangents); no arithmetic is called.</summary>
+	public struct Vector4 { }
 
 	public struct Quaternion {
 		public float x, y, z, w;
@@ -142,15 +146,10 @@ namespace UnityEngine {
 	}
 
 	/// <summary>Only carried by meshes (bind poses); no arithmetic is called.</summary>
-	public struct Matrix4x4 {
-		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-	}
+	public struct Matrix4x4 { }
 
 	/// <summary>Only carried by meshes; no skinning is done.</summary>
-	public struct BoneWeight {
-		public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
-		public float weight0, weight1, weight2, weight3;
-	}
+	public struct BoneWeight { }
 
 	public struct Bounds {
 		public Vector3 center;
@@ -185,7 +184,6 @@ namespace UnityEngine {
 
 	public struct RaycastHit {
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Vector2 textureCoord { get; set; }
 	}
@@ -195,8 +193,12 @@ namespace UnityEngine {
 
 		public static int FloorToInt (float f) { return (int)Math.Floor(f); }
 		public static float Clamp01 (float value) { return value < 0f ? 0f : value > 1f ? 1f : value; }
+		/// <summary>
+		/// Within 1e-5, or 1e-5 of the larger size past 1: the same mesh corner reached by different
+		/// sums differs only by float rounding.
+		/// </summary>
 		public static bool Approximately (float a, float b) {
-			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
+			return Math.Abs(a - b) <= 1e-5f * Math.Max(1f, Math.Max(Math.Abs(a), Math.Abs(b)));
 		}
 	}
 

@@ -96,10 +96,7 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		public Material material;
 
-		public Material[] materials {
-			get { return new Material[] { material }; }
-			set { material = value.Length > 0 ? value[0] : null; }
-		}
+		public Material[] materials { get { return new Material[] { material }; } }
 
 		/// <summary>The world box of the object's mesh.</summary>
 		public Bounds bounds {
@@ -151,7 +148,6 @@ namespace UnityEngine {
 				nearest = d;
 				hit = true;
 				hitInfo.point = ray.origin + ray.direction * d;
-				hitInfo.normal = Vector3.Cross(e1, e2).normalized;
 				hitInfo.distance = d;
 			}
 			return hit;

@@ -122,7 +122,6 @@ namespace UnityEngine {
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
 		public T GetComponent<T> () { return gameObject.GetComponent<T>(); }
-		public T GetComponentInChildren<T> () { return gameObject.GetComponentInChildren<T>(); }
 	}
 
 	/// <summary>Position, rotation and scale relative to the parent; setting the parent keeps the world position and rotation.</summary>
@@ -191,8 +190,6 @@ namespace UnityEngine {
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class HeaderAttribute : Attribute {
-		public readonly string header;
-
-		public HeaderAttribute (string header) { this.header = header; }
+		public HeaderAttribute (string header) { }
 	}
 }

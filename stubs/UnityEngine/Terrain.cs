@@ -5,16 +5,16 @@ using System;
 namespace UnityEngine {
 	public class SplatPrototype {
 		public Texture2D texture;
-		public Vector2 tileSize = new Vector2(15f, 15f);
+		public Vector2 tileSize;
 	}
 
-	/// <summary>Heights are 0..1 of size.y on a heightmapResolution square grid; alphamaps are [z, x, layer].</summary>
+	/// <summary>Heights are 0..1 of size.y on a heightmapResolution square grid; alphamaps are [z, x, layer]. Callers set the size and both resolutions.</summary>
 	public class TerrainData : Object {
-		public Vector3 size = new Vector3(1000f, 600f, 1000f);
+		public Vector3 size;
 		public SplatPrototype[] splatPrototypes = new SplatPrototype[0];
-		public int alphamapResolution = 16;
-		int resolution = 33;
-		float[,] heights = new float[33, 33];
+		public int alphamapResolution;
+		int resolution;
+		float[,] heights;
 		float[,,] alphamaps;
 
 		public int heightmapResolution {
@@ -123,11 +123,7 @@ namespace UnityEngine {
 				}
 				Vector3 p = start + (end - start) * hi;
 				Vector3 place = t.Place(p);
-				float dx = t.terrainData.size.x / (t.terrainData.heightmapResolution - 1), dz = t.terrainData.size.z / (t.terrainData.heightmapResolution - 1);
-				float sx = (t.SampleHeight(p + new Vector3(dx, 0f, 0f)) - t.SampleHeight(p - new Vector3(dx, 0f, 0f))) / (2f * dx);
-				float sz = (t.SampleHeight(p + new Vector3(0f, 0f, dz)) - t.SampleHeight(p - new Vector3(0f, 0f, dz))) / (2f * dz);
 				hitInfo.point = p;
-				hitInfo.normal = new Vector3(-sx, 1f, -sz).normalized;
 				hitInfo.distance = (p - start).magnitude;
 				hitInfo.textureCoord = new Vector2(place.x, place.z);
 				return true;

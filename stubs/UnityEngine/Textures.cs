@@ -6,11 +6,12 @@ using System.IO;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+	public enum TextureFormat { RGB24, RGBA32 }
 
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
-	public enum CubemapFace { PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
+	/// <summary>Cubemap keeps its faces by (int)face, in this order.</summary>
+	public enum CubemapFace { PositiveX, NegativeX, PositiveY, NegativeY, PositiveZ, NegativeZ }
 
 	public class Texture : Object {
 		public int width { get; protected set; }
