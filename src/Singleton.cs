@@ -29,6 +29,7 @@ public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
 					GameObject gameObjectInstance = new GameObject("Temp Instance of " + typeof(T).ToString());
 					gameObjectInstance.AddComponent<T>();
 					m_Instance = gameObjectInstance.GetComponent<T>();
+					return m_Instance;
                 }
 
                 m_Instance.Init();

@@ -54,6 +54,7 @@ public class XMLImageList : DataForSerialize
         tex2D.SetPixels(cubemap.GetPixels(CubemapFace.NegativeZ));
         tex2D.name = baseName+ ".NegativeZ";
         AddImage(tex2D,type);
+        Object.DestroyImmediate(tex2D);
 
     }
 

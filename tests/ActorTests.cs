@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using VoxelToolbox;
 using Xunit;
@@ -222,6 +223,11 @@ public class ActorTests {
 		anim.startFrame = 2;
 		anim.Reset();
 		Assert.Equal(2, anim.currentFrame);
+		// Stop and Play within one wait: frame 2, then frame 0 at once, then one step a wait
+		anim.Play();
+		anim.Stop();
+		anim.Play();
+		Assert.Equal("0120", Shown(frames, "Walk", 4));
 		Object.Destroy(a.gameObject);
 		Object.Destroy(b.gameObject);
 		Object.Destroy(Voxelizzer.actors.Find("Walk").gameObject);
@@ -270,8 +276,9 @@ public class ActorTests {
 		Assert.Equal(new[] { a, third }, actors.FindAll("Tree"));
 		Assert.Equal(1, actors.FindIndex("Rock"));
 		Assert.Null(actors.Find("Sky"));
-		string errors = Log(() => { actors.Remove(4); actors.RemoveAndDestroy(9); });
-		Assert.Equal("Error: Actor index out of list range|Error: Actor index out of list range|", errors);
+		Assert.Null(actors.Get(actors.FindIndex("Sky")));
+		string errors = Log(() => { actors.Remove(4); actors.RemoveAndDestroy(9); actors.Remove(-1); actors.RemoveAndDestroy(-1); });
+		Assert.Equal(string.Concat(Enumerable.Repeat("Error: Actor index out of list range|", 4)), errors);
 		Assert.Same(fourth, actors.Get(3));
 
 		actors.Remove("Rock");

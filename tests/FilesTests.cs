@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using VoxelToolbox;
@@ -120,10 +121,13 @@ public class FilesTests {
 		TVoxelActor actor = TVoxelActor.Create(1f, null, "Cube");
 		actor.DrawVoxelPoint(new Vector3i(0, 0, 0), Voxelizzer.surface.BLUE);
 		actor.Build();
-		actor.gameObject.transform.position = new Vector3(10f, 0f, 0f);
+		actor.gameObject.transform.position = new Vector3(10.5f, 0f, 0f);
 		Voxelizzer.tools.data.SaveMeshFromVoxelActor(actor, "cube");
 		GameObject other = new GameObject("Other");
-		other.AddComponent<MeshFilter>();
+		// the target's own mesh has more vertices than the loaded one
+		Mesh old = other.AddComponent<MeshFilter>().mesh;
+		old.vertices = new Vector3[30];
+		old.triangles = new[] { 0, 1, 29 };
 		Voxelizzer.tools.data.LoadActorMeshOnly("cube", other);
 		Mesh a = actor.gameObject.GetComponent<MeshFilter>().mesh, b = other.GetComponent<MeshFilter>().mesh;
 		Assert.Equal(24, b.vertices.Length);
@@ -134,13 +138,18 @@ public class FilesTests {
 		Assert.Equal(36, b.triangles.Length);
 		Assert.Equal(a.triangles, b.triangles);
 
+		// a locale that writes decimal commas
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		CultureInfo.CurrentCulture = comma;
 		Voxelizzer.tools.data.ExportToOBJ(actor, "cube");
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		string[] lines = File.ReadAllLines(Application.dataPath + "/cube.obj");
 		Func<string, string[]> starting = p => lines.Where(l => l.StartsWith(p)).ToArray();
 		Assert.Equal(new[] { 24, 24, 24, 12 }, new[] { "v ", "vn ", "vt ", "f " }.Select(p => starting(p).Length));
 		Assert.Equal(new[] { "usemtl Voxelizzer/Vertex Colored Diffuse Light" }, starting("usemtl"));
-		// world space with x negated: the first front vertex (0,0,1) of an object at x = 10
-		Assert.Equal("v -10 0 1", starting("v ")[0]);
+		// world space with x negated: the first front vertex (0,0,1) of an object at x = 10.5
+		Assert.Equal("v -10.5 0 1", starting("v ")[0]);
 		// the first triangle 2,1,0 is written 1-based as its second, first and third vertex
 		Assert.Equal("f 2/2/2 3/3/3 1/1/1", starting("f ")[0]);
 		Object.Destroy(actor.gameObject);
@@ -154,9 +163,9 @@ public class FilesTests {
 		byte[] voxels = Xyzi(1, 2, 3, 1, 0, 0, 0, 3);
 		Hash3DMap<Color> map = Vox("VOX ", size, voxels);
 		Assert.Equal(2, map.GetValuesAsArray().Length);
-		Assert.Equal(new Color(255, 255, 255), map[1, 3, 2]);
-		// table entry 3 is 0xff99ffff: red is its lowest byte
-		Assert.Equal(new Color(255, 255, 153), map[0, 0, 0]);
+		Assert.Equal(new Color(1f, 1f, 1f), map[1, 3, 2]);
+		// table entry 3 is 0xff99ffff: red is its lowest byte, and 153 / 255 is 0.6
+		Assert.Equal(new Color(1f, 1f, 0.6f), map[0, 0, 0]);
 
 		byte[] palette = new byte[1024];
 		new byte[] { 10, 20, 30, 255, 0, 0, 0, 255, 40, 50, 60, 255 }.CopyTo(palette, 0);
@@ -288,6 +297,9 @@ public class FilesTests {
 		for (int x = 0; x < 4; x++)
 			for (int z = 0; z < 2; z++)
 				Assert.Equal(new Color(0.25f, 0f, 0.75f), map[x, 10 + x / 2, z]);
+		// with no terrain in the scene every line cast misses, and a miss gives no voxel
+		ground.SetActive(false);
+		Assert.Empty(Voxelizzer.tools.rasterizer.RasterizeUnityTerrain(ground.GetComponent<Terrain>(), Vector3.zero, new Vector3(6f, 30f, 2f), 1f).GetValuesAsArray());
 		Object.Destroy(world);
 		Object.Destroy(ground);
 	}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Text;
+using System.Globalization;
 
 namespace VoxelToolbox {
 	public class ObjExporter {
@@ -29,20 +30,20 @@ namespace VoxelToolbox {
 				Vector3 v2 = mf.transform.TransformPoint(v);
 				// Positions are written in world space. X is negated because OBJ expects
 				// right-handed coordinates.
-				sb.Append(string.Format("v {0} {1} {2}\n",-v2.x,v2.y,v2.z));
+				sb.Append(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2}\n",-v2.x,v2.y,v2.z));
 			}
 			sb.Append("\n");
 			
 			foreach(Vector3 v in mesh.normals)
 			{
 				Vector3 v2 = mf.transform.TransformDirection(v);
-				sb.Append(string.Format("vn {0} {1} {2}\n",-v2.x,v2.y,v2.z));
+				sb.Append(string.Format(CultureInfo.InvariantCulture, "vn {0} {1} {2}\n",-v2.x,v2.y,v2.z));
 			}
 			sb.Append("\n");
 			
 			foreach(Vector3 v in mesh.uv)
 			{
-				sb.Append(string.Format("vt {0} {1}\n",v.x,v.y));
+				sb.Append(string.Format(CultureInfo.InvariantCulture, "vt {0} {1}\n",v.x,v.y));
 			}
 			
 			for (int m = 0; m < mesh.subMeshCount; m++)

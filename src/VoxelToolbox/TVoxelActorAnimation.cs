@@ -12,6 +12,7 @@ namespace VoxelToolbox {
 		private bool isPlayed;
 		private bool isPaused;
 		private int animDirection = 1;
+		private int updateRun;
 
 		public float animationSpeed = 1.0f;
 		public string name;
@@ -86,8 +87,9 @@ namespace VoxelToolbox {
 		/// example, 0.1 gives ten frames per second.
 		/// </summary>
 		public IEnumerator CoUpdate (){
-			
-			while (isPlayed){
+			// Only the latest update loop goes on, so Stop and Play before a wait ends leave one.
+			int run = ++updateRun;
+			while (isPlayed && run == updateRun){
 				if (!isPaused){
 					animActor.gameObject.GetComponent<MeshFilter>().mesh = frames[currentFrame];
 					GetNextAnimationFrame ();

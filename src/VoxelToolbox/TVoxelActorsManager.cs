@@ -24,7 +24,7 @@ namespace VoxelToolbox {
 		}
 
 		public TVoxelActor Get (int id){
-			return id < actor.Count?actor[id]:null;
+			return id >= 0 && id < actor.Count?actor[id]:null;
 		}
 
 		public int FindIndex (string name){
@@ -55,7 +55,7 @@ namespace VoxelToolbox {
 		}
 		
 		public void Remove (int id){
-			if (id < actor.Count){
+			if (id >= 0 && id < actor.Count){
 				actor.Remove(actor[id]);
 			}else{
 				Debug.LogError("Actor index out of list range");
@@ -63,10 +63,14 @@ namespace VoxelToolbox {
 		}
 		
 		public void RemoveAndDestroy (int id){
-			if (id < actor.Count){
+			if (id >= 0 && id < actor.Count){
 				TVoxelActor a = actor[id];
 				actor.Remove(a);
-				GameObject.Destroy(a.gameObject);
+				if (Application.isEditor) {
+					MonoBehaviour.DestroyImmediate(a.gameObject);
+				}else{
+					GameObject.Destroy(a.gameObject);
+				}
 				a = null;
 			}else{
 				Debug.LogError("Actor index out of list range");

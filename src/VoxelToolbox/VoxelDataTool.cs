@@ -35,11 +35,11 @@ namespace VoxelToolbox
                 y = (int)stream.ReadByte();
                 color = (int)stream.ReadByte();
                 // The index is one byte, so it always falls inside the 256-entry default table.
-                // The Color channels hold raw 0 to 255 integers, not 0 to 1 floats.
+                // The 0 to 255 channels are scaled to 0 to 1, as the palette's are.
                 colorRGB = new Color(
-                    (voxColors[(int)this.color] & 0x000000FF),
-                    (voxColors[(int)this.color] & 0x0000FF00) >> 8,
-                    (voxColors[(int)this.color] & 0x00FF0000) >> 16);
+                    (voxColors[(int)this.color] & 0x000000FF) / 255.0f,
+                    ((voxColors[(int)this.color] & 0x0000FF00) >> 8) / 255.0f,
+                    ((voxColors[(int)this.color] & 0x00FF0000) >> 16) / 255.0f);
             }
         }
        
@@ -155,8 +155,9 @@ namespace VoxelToolbox
             if (meshData == null)
                 return;
 
-            // Vertices are assigned before triangles, so the indices are checked against a vertex
-            // array that is already in place.
+            // The mesh is cleared first, so its old triangles cannot reject a smaller vertex array;
+            // vertices are assigned before triangles, so the indices are checked against them.
+            mesh.Clear();
             mesh.vertices = meshData.vertices;
             mesh.normals = meshData.normals;
             mesh.colors = meshData.colors;
@@ -328,9 +329,9 @@ namespace VoxelToolbox
                 for (int i = 0; i < mdata.Length; i++)
                 {                  
                     Color c = new Color(
-                        (voxColors[mdata[i].color] & 0x000000FF),
-                        (voxColors[mdata[i].color] & 0x0000FF00) >> 8,
-                        (voxColors[mdata[i].color] & 0x00FF0000) >> 16);                    
+                        (voxColors[mdata[i].color] & 0x000000FF) / 255.0f,
+                        ((voxColors[mdata[i].color] & 0x0000FF00) >> 8) / 255.0f,
+                        ((voxColors[mdata[i].color] & 0x00FF0000) >> 16) / 255.0f);                    
 
                     // A file palette is looked up with index minus one, so index 5 uses
                     // palette[4]. Index 0 falls back to the default table instead of reading

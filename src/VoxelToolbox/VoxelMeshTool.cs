@@ -275,8 +275,7 @@ namespace VoxelToolbox
 		/// <param name="smoothAngle">Smooth angle.</param>
 		public void SmoothMeshEdges (MeshFilter meshfilter, int iterations, float influences, float smoothAngle)
 		{
-			Mesh srcMesh = new Mesh ();
-			srcMesh = meshfilter.mesh;
+			Mesh srcMesh = meshfilter.mesh;
 
 			// The mesh filter is switched to a clone, and the smoothed positions are written into
 			// that clone.

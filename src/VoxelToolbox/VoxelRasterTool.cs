@@ -98,7 +98,8 @@ namespace VoxelToolbox
                     float height = terrain.SampleHeight(new Vector3(x, 5, z)) + terrain.transform.position.y;
                     Vector3 from = new Vector3(x, height + 2, z);
                     Vector3 to = new Vector3(x, height - 2, z);
-                    Physics.Linecast(from, to, out hitInfo);
+                    if (!Physics.Linecast(from, to, out hitInfo))
+                        continue;
 
                     Vector2 textureCoord = hitInfo.textureCoord;
                     Vector3 worldPos = hitInfo.point;

@@ -5,7 +5,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-	/// <summary>Array getters give copies, as in Unity; setting vertices recalculates the bounds.</summary>
+	/// <summary>
+	/// Array getters give copies, as in Unity; setting vertices recalculates the bounds, and, as in
+	/// Unity, fewer vertices than the triangles use are refused.
+	/// </summary>
 	public class Mesh : Object {
 		Vector3[] meshVertices = new Vector3[0];
 		Vector3[] meshNormals = new Vector3[0];
@@ -22,7 +25,11 @@ namespace UnityEngine {
 
 		public Vector3[] vertices {
 			get { return Copy(meshVertices); }
-			set { meshVertices = Copy(value); RecalculateBounds(); }
+			set {
+				if (subMeshes.Any(t => t.Any(i => i >= Copy(value).Length))) { Debug.LogError("Mesh.vertices is too small for the triangles."); return; }
+				meshVertices = Copy(value);
+				RecalculateBounds();
+			}
 		}
 		public Vector3[] normals { get { return Copy(meshNormals); } set { meshNormals = Copy(value); } }
 		public Color[] colors { get { return Copy(meshColors); } set { meshColors = Copy(value); } }
