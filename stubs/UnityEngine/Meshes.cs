@@ -26,7 +26,8 @@ namespace UnityEngine {
 		public Vector3[] vertices {
 			get { return Copy(meshVertices); }
 			set {
-				if (subMeshes.Any(t => t.Any(i => i >= Copy(value).Length))) { Debug.LogError("Mesh.vertices is too small for the triangles."); return; }
+				int count = value == null ? 0 : value.Length;
+				if (subMeshes.Any(t => t.Any(i => i >= count))) { Debug.LogError("Mesh.vertices is too small for the triangles."); return; }
 				meshVertices = Copy(value);
 				RecalculateBounds();
 			}
