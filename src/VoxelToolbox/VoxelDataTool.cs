@@ -328,10 +328,7 @@ namespace VoxelToolbox
 
                 for (int i = 0; i < mdata.Length; i++)
                 {                  
-                    Color c = new Color(
-                        (voxColors[mdata[i].color] & 0x000000FF) / 255.0f,
-                        ((voxColors[mdata[i].color] & 0x0000FF00) >> 8) / 255.0f,
-                        ((voxColors[mdata[i].color] & 0x00FF0000) >> 16) / 255.0f);                    
+                    Color c = mdata[i].colorRGB;
 
                     // A file palette is looked up with index minus one, so index 5 uses
                     // palette[4]. Index 0 falls back to the default table instead of reading
