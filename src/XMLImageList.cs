@@ -81,13 +81,12 @@ public class XMLImageList : DataForSerialize
     /// Linear scan, so adding n images costs on the order of n² name checks.
     /// </summary>
     public bool Exist(string name) {
-        bool exist = false;
         for (int i = 0; i < images.Count; i++) {
             if (images[i].name == name) {
                 return true;
             }
         }
-        return exist;
+        return false;
     }
 
 

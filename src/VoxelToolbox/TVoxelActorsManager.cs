@@ -7,11 +7,8 @@ namespace VoxelToolbox {
 		private List<TVoxelActor> actor = new List<TVoxelActor>();
 		
 		public int Add (TVoxelActor actor){
-			int id = -1;
 			this.actor.Add(actor);
-			id = this.actor.Count - 1;
-			
-			return id;
+			return this.actor.Count - 1;
 		}
 		
 		public TVoxelActor Find (string name){
@@ -51,7 +48,6 @@ namespace VoxelToolbox {
 					MonoBehaviour.Destroy(a.gameObject);
 				}
 			}
-			a = null;
 		}
 		
 		public void Remove (int id){
@@ -71,7 +67,6 @@ namespace VoxelToolbox {
 				}else{
 					GameObject.Destroy(a.gameObject);
 				}
-				a = null;
 			}else{
 				Debug.LogError("Actor index out of list range");
 			}

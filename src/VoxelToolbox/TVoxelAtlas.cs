@@ -33,7 +33,7 @@ namespace VoxelToolbox{
 		/// square.
 		/// </summary>
 		public void Create (Texture2D atlasTexture, int size_x, int size_y){
-			isTextured = atlasTexture == null? false: true;
+			isTextured = atlasTexture != null;
 			
 			if (material == null) {
 				material = new Material(Shader.Find(shaderName));

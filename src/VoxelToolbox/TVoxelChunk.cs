@@ -49,17 +49,12 @@ namespace VoxelToolbox{
 			if (origin == null) {
 				return true;
 			}
-			bool b = false;
-			float d = Vector3.Distance (this.worldCenterPosition, origin.transform.position);
-			if (d <= range)
-				b = true;
-			return b;
+			return Vector3.Distance (this.worldCenterPosition, origin.transform.position) <= range;
 		}
 		public void SetWorldPosition (Vector3i chunkPosition) {
 			this.chunkPosition = chunkPosition;
 			this.worldOriginPosition = Voxelizzer.tools.world.ChunkSpaceToWorldSpacePosition(this.chunkPosition);
-			Vector3 y = Voxelizzer.tools.world.GetChunkLength () * 0.5f;
-			this.worldCenterPosition = this.worldOriginPosition + y;
+			this.worldCenterPosition = this.worldOriginPosition + Voxelizzer.tools.world.GetChunkLength () * 0.5f;
 			this._gameObject.transform.position = this.worldOriginPosition;
 		}
 		public void DrawVoxelPoint (Vector3i position, float voxelScale, TVoxelSurfaceDefinition surface) {
@@ -196,7 +191,7 @@ namespace VoxelToolbox{
 			if(Voxelizzer.world.chunks.IsChunkNotNull (sideChunkPos)) {
 				TVoxelChunk c = Voxelizzer.world.chunks.GetChunkAt (sideChunkPos);
 				TVoxel p = c.GetVoxel(sideVoxelPos);
-				b = p == null ? true : false;
+				b = p == null;
 			}
 			return b;
 		}

@@ -36,10 +36,7 @@ namespace VoxelToolbox{
 		/// chunk.
 		/// </summary>
 		public TVoxelChunk[] GetInRange (GameObject pivot, float radius) {
-			return this.chunk.GetValuesAsList ().FindAll (chk => {
-				bool chkInRange = true;
-				return chk.IsInRage (pivot, radius) == chkInRange;
-			}).ToArray();
+			return this.chunk.GetValuesAsList ().FindAll (chk => chk.IsInRage (pivot, radius)).ToArray();
 		}
 		public TVoxelChunk[] GetNew () {
 			return this.chunk.GetValuesAsList ().FindAll(chunk => chunk.state == ChunkState.New).ToArray ();

@@ -230,12 +230,10 @@ namespace VoxelToolbox
         /// </summary>
         public Hash3DMap<Color> ImportVOX(string voxFileName)
         {
-            Hash3DMap<Color> res = null;
             using (BinaryReader stream = new BinaryReader(File.Open(voxFileName, FileMode.Open)))
             {
-                res = FromMagica(stream);
+                return FromMagica(stream);
             }
-            return res;
         }
 
         /// <summary>

@@ -32,7 +32,6 @@ namespace VoxelToolbox
 			List<Vector3> n = new List<Vector3> ();
 			List<Color> c = new List<Color> ();
 			List<Vector2> u = new List<Vector2> ();
-			List<int> i = new List<int> ();
 
 			TVoxelGeometry geom = new TVoxelGeometry (voxel);
 			// Each vertex is offset by the voxel position and then scaled. For example, a vertex
@@ -71,7 +70,6 @@ namespace VoxelToolbox
 			List<Vector3> n = new List<Vector3> ();
 			List<Color> c = new List<Color> ();
 			List<Vector2> u = new List<Vector2> ();
-			List<int> i = new List<int> ();
 			
 			// The mesh must already carry a colour and a UV for every vertex. Otherwise the
 			// combined arrays differ in length from the vertex array.
@@ -301,10 +299,8 @@ namespace VoxelToolbox
 			// the asset keep their colours.
 			Mesh mesh = mf.mesh;
 			
-			var gray = Color.black;
 			var vertices = mesh.vertices;
 			var normals0 = mesh.normals;
-			var normals = mesh.normals;
 			var colors = mesh.colors;
 			var meshBounds = actor.gameObject.renderer.bounds;
 			meshBounds.Expand (radius);
@@ -339,16 +335,13 @@ namespace VoxelToolbox
 					// radius.
 					var ray = new Ray (wv - r2 * 0.1f, r1);
 					
-					RaycastHit hit;
-					hit = new RaycastHit();
+					RaycastHit hit = new RaycastHit();
 					hit.distance = Mathf.Infinity;
 					bool hitCollider = false;
 					
 					foreach (var c in collisions) {
 						RaycastHit newHit;
-						var capColl = c.collider;
-
-						if (capColl.Raycast (ray, out newHit, radius) && newHit.distance < hit.distance) {
+						if (c.collider.Raycast (ray, out newHit, radius) && newHit.distance < hit.distance) {
 							hit = newHit;
 							hitCollider = true;
 						}
@@ -364,7 +357,7 @@ namespace VoxelToolbox
 				// 0.5, so the colour moves halfway toward black. A value of 1 keeps the colour
 				// unchanged.
 				a = Mathf.Clamp01 (1.0f - a * intensity / sampleCount);
-				colors [i] = Color.Lerp (gray, colors [i], a);
+				colors [i] = Color.Lerp (Color.black, colors [i], a);
 			}
 			mesh.colors = colors;
 		}
@@ -553,7 +546,6 @@ namespace VoxelToolbox
 		{
 			List<Vector3> adjacentVertices = new List<Vector3> ();
 			List<int> triangleIndicesDone = new List<int> ();
-			int countReun = 0;
 			for (int i=0; i<sourceVertices.Length; i++) {
 				if (Mathf.Approximately (vertex.x, sourceVertices [i].x) && Mathf.Approximately (vertex.y, sourceVertices [i].y) && Mathf.Approximately (vertex.z, sourceVertices [i].z)) {
 					
@@ -581,7 +573,6 @@ namespace VoxelToolbox
 								secondAdjacentVertex = triangleIndices [j + 1];
 								found = true;
 							}
-							countReun++;
 							if (found) {								
 								triangleIndicesDone.Add (j);
 								
@@ -609,7 +600,6 @@ namespace VoxelToolbox
 			List<Vector3> adjacentVerts = new List<Vector3> ();
 			List<int> triangleIndicesDone = new List<int> ();
 			
-			int countReun = 0;
 			for (int i=0; i<sourceVertices.Length; i++) {
 				if (Mathf.Approximately (vertex.x, sourceVertices [i].x) && Mathf.Approximately (vertex.y, sourceVertices [i].y) && Mathf.Approximately (vertex.z, sourceVertices [i].z)) {
 					
@@ -638,7 +628,6 @@ namespace VoxelToolbox
 								secondAdjacentVertex = triangleIndices [j + 1];
 								found = true;
 							}
-							countReun++;
 							if (found) {								
 								triangleIndicesDone.Add (j);
 								
