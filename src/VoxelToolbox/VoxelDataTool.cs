@@ -28,18 +28,18 @@ namespace VoxelToolbox
             /// </summary>
             public MagicaVoxelData(BinaryReader stream, bool subsample)
             {
-                x = (int)stream.ReadByte();
+                x = stream.ReadByte();
                 // The second byte is stored as z and the third as y, swapping the file's axis
                 // order into this editor's Y-up layout.
-                z = (int)stream.ReadByte();
-                y = (int)stream.ReadByte();
-                color = (int)stream.ReadByte();
+                z = stream.ReadByte();
+                y = stream.ReadByte();
+                color = stream.ReadByte();
                 // The index is one byte, so it always falls inside the 256-entry default table.
                 // The 0 to 255 channels are scaled to 0 to 1, as the palette's are.
                 colorRGB = new Color(
-                    (voxColors[(int)this.color] & 0x000000FF) / 255.0f,
-                    ((voxColors[(int)this.color] & 0x0000FF00) >> 8) / 255.0f,
-                    ((voxColors[(int)this.color] & 0x00FF0000) >> 16) / 255.0f);
+                    (voxColors[this.color] & 0x000000FF) / 255.0f,
+                    ((voxColors[this.color] & 0x0000FF00) >> 8) / 255.0f,
+                    ((voxColors[this.color] & 0x00FF0000) >> 16) / 255.0f);
             }
         }
        
@@ -315,7 +315,7 @@ namespace VoxelToolbox
                         // The skip is clamped to the bytes that remain, so a size that is too
                         // large ends the loop instead of overrunning the stream.
                         long remaining = stream.BaseStream.Length - stream.BaseStream.Position;
-                        stream.ReadBytes((int)System.Math.Min((long)chunkSize, remaining));
+                        stream.ReadBytes((int)System.Math.Min(chunkSize, remaining));
                     }
                 }
 

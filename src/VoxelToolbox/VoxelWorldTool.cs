@@ -58,9 +58,9 @@ namespace VoxelToolbox{
 			Vector3i n = Vector3i.zero;
 			// Subtracting the chunk origin always leaves a result from 0 to chunkSize-1, even for
 			// negatives: -1 becomes 15.
-			n.x = p.x - ((int)c.x * Voxelizzer.world.chunkSize.x);
-			n.y = p.y - ((int)c.y * Voxelizzer.world.chunkSize.y);
-			n.z = p.z - ((int)c.z * Voxelizzer.world.chunkSize.z);
+			n.x = p.x - (c.x * Voxelizzer.world.chunkSize.x);
+			n.y = p.y - (c.y * Voxelizzer.world.chunkSize.y);
+			n.z = p.z - (c.z * Voxelizzer.world.chunkSize.z);
 			return n;
 		}
 		public Vector3i WorldToVoxelActorPosition(Vector3 p, TVoxelActor actor){
