@@ -101,22 +101,22 @@ namespace VoxelToolbox{
 		/// Indices 0..5 run front, right, back, left, top, down; any other normal gives 0.
 		/// </summary>
 		public int VoxelFaceNormalToIndex(Vector3 normal) {
-			int facesIndexName = 0;
+			int faceIndex = 0;
 			
 			if(normal == Vector3.forward)
-				facesIndexName = 0;
+				faceIndex = TVoxelFace.FRONT;
 			if(normal == Vector3.right)
-				facesIndexName = 1;
+				faceIndex = TVoxelFace.RIGHT;
 			if(normal == Vector3.back)
-				facesIndexName = 2;
+				faceIndex = TVoxelFace.BACK;
 			if(normal == Vector3.left)
-				facesIndexName = 3;
+				faceIndex = TVoxelFace.LEFT;
 			if(normal == Vector3.up)
-				facesIndexName = 4;
+				faceIndex = TVoxelFace.TOP;
 			if(normal == Vector3.down)
-				facesIndexName = 5;
+				faceIndex = TVoxelFace.DOWN;
 			
-			return facesIndexName;
+			return faceIndex;
 		}
 	}
 }
