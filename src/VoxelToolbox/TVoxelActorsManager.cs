@@ -4,42 +4,42 @@ using System.Collections.Generic;
 namespace VoxelToolbox {
 	public class TVoxelActorsManager {
 		
-		private List<TVoxelActor> actor = new List<TVoxelActor>();
+		private List<TVoxelActor> actors = new List<TVoxelActor>();
 		
 		public int Add (TVoxelActor actor){
-			this.actor.Add(actor);
-			return this.actor.Count - 1;
+			this.actors.Add(actor);
+			return this.actors.Count - 1;
 		}
 		
 		public TVoxelActor Find (string name){
 			// Returns the first actor with that name, or null if none matches.
-			return actor.Find(act => act.name == name);
+			return actors.Find(act => act.name == name);
 		}
 		
 		public TVoxelActor[] FindAll (string name){
-			return actor.FindAll(act => act.name == name).ToArray();
+			return actors.FindAll(act => act.name == name).ToArray();
 		}
 
 		public TVoxelActor Get (int id){
-			return id >= 0 && id < actor.Count?actor[id]:null;
+			return id >= 0 && id < actors.Count?actors[id]:null;
 		}
 
 		public int FindIndex (string name){
-			return actor.FindIndex(act => act.name == name);
+			return actors.FindIndex(act => act.name == name);
 		}
 		
 		/// <summary>
 		/// Does nothing if the name is not found.
 		/// </summary>
 		public void Remove (string name){
-			actor.Remove(Find(name));
+			actors.Remove(Find(name));
 		}
 
 		public void RemoveAndDestroy (string name){
 			TVoxelActor a = Find(name);
 			
 			if (a != null){
-				actor.Remove(a);
+				actors.Remove(a);
 				// DestroyImmediate is used in the editor because deferred Destroy does not run
 				// outside play mode.
 				if (Application.isEditor) {
@@ -51,17 +51,17 @@ namespace VoxelToolbox {
 		}
 		
 		public void Remove (int id){
-			if (id >= 0 && id < actor.Count){
-				actor.Remove(actor[id]);
+			if (id >= 0 && id < actors.Count){
+				actors.Remove(actors[id]);
 			}else{
 				Debug.LogError("Actor index out of list range");
 			}
 		}
 		
 		public void RemoveAndDestroy (int id){
-			if (id >= 0 && id < actor.Count){
-				TVoxelActor a = actor[id];
-				actor.Remove(a);
+			if (id >= 0 && id < actors.Count){
+				TVoxelActor a = actors[id];
+				actors.Remove(a);
 				if (Application.isEditor) {
 					MonoBehaviour.DestroyImmediate(a.gameObject);
 				}else{
